@@ -286,6 +286,7 @@ namespace ElneTra
         private void MarkerEnginePlugIn_BeginShutdown()
         {
             tmrCheckTemporalMarkers.Stop();
+            new StoredBookmarks(Bookmarks).SaveToFile(BookmarkCollection.StoredBookmarksFile);
         }
 
         private void MarkerEnginePlugIn_DocumentClosing(DevExpress.CodeRush.Core.DocumentEventArgs ea)
@@ -296,7 +297,7 @@ namespace ElneTra
             for (int index = Stack.Count - 1; index >= 0; index--)
             {
                 if (Stack[index].TextDocument == document)
-                    RemoveMarker(index);
+                    ((IMarkerHelper)Stack[index]).TextDocumentClosing();
             }
 
             foreach(Bookmark bookmark in Bookmarks)
@@ -587,7 +588,7 @@ namespace ElneTra
             }
         }
 
-        private BookmarkCollection Bookmarks
+        internal BookmarkCollection Bookmarks
         {
             get
             {
@@ -1017,7 +1018,7 @@ namespace ElneTra
         {
             get 
             { 
-                return null;
+                return Stack[index];
             }
         }
 
