@@ -8,7 +8,7 @@ using ElneTra;
 
 namespace Host {
     static class Program {
-        const string Usage = "commands: open PATH | close | caret LINE COL | select ANCHORLINE ANCHORCOL LINE COL | type TEXT | delete LINE COL LINE COL | format"
+        const string Usage = "open PATH | close | caret LINE COL | select ANCHORLINE ANCHORCOL LINE COL | type TEXT | delete LINE COL LINE COL | format"
             + " | drop [standard|transient|system|invisible] [SECONDS] | collect | swap | remove | clear | expand TEMPLATE | undo | redo | wait SECONDS"
             + " | bookmark [NAME] | goto NAME | next | prev | unbookmark [NAME] | options | show | markers | quit";
 
@@ -26,11 +26,8 @@ namespace Host {
                 try {
                     Run(plugIn, words, line.Trim());
                 }
-                catch(FormatException) {
-                    Console.WriteLine(Usage);
-                }
-                catch(IndexOutOfRangeException) {
-                    Console.WriteLine(Usage);
+                catch(Exception e) when(e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) {
+                    Console.WriteLine(UsageOf(words[0]));
                 }
             }
             EventNexus.OnBeginShutdown();
@@ -41,7 +38,7 @@ namespace Host {
             TextView view = CodeRush.TextViews.Active;
             string rest = line.Substring(words[0].Length).Trim().Replace("\\n", "\n");
             if(view == null && words[0] != "open" && words[0] != "wait" && words[0] != "markers" && words[0] != "options") {
-                Console.WriteLine(words[0] == "help" ? Usage : "no document is open: open PATH first");
+                Console.WriteLine(words[0] == "help" ? "commands: " + Usage : "no document is open: open PATH first");
                 return;
             }
             switch(words[0]) {
@@ -134,9 +131,16 @@ namespace Host {
                         Console.WriteLine("  {0} {1}:{2} {3}", bookmark.IndexName, bookmark.Line, bookmark.Column, bookmark.FileName);
                     break;
                 default:
-                    Console.WriteLine(Usage);
+                    Console.WriteLine("commands: " + Usage);
                     break;
             }
+        }
+
+        static string UsageOf(string command) {
+            foreach(string usage in Usage.Split(new[] { " | " }, StringSplitOptions.None))
+                if(usage.Split(' ')[0] == command)
+                    return "usage: " + usage;
+            return "commands: " + Usage;
         }
 
         static SourcePoint Point(string[] words, int index) {

@@ -19,7 +19,7 @@ namespace DevExpress.DXCore.Adornments {
     public interface IElementFrame {
         ElementFrameGeometry Geometry { get; }
     }
-    // Where an adornment stands in a view: the character cells at its start and end, its start point under the first.
+    // Where an adornment stands in a view: the character cells at its start and end, its start point under the start.
     public class ElementFrameGeometry {
         public ElementFrameGeometry(Rect startRect, Rect endRect) {
             StartRect = startRect;
@@ -46,7 +46,13 @@ namespace DevExpress.DXCore.Adornments {
         private Rect Cell(DocPoint point) {
             return new Rect((point.Column - 1) * CharWidth, (point.Row - _View.TopLine) * _View.LineHeight, CharWidth, _View.LineHeight);
         }
-        public ElementFrameGeometry Geometry { get { return new ElementFrameGeometry(Cell(_Start), Cell(_End)); } }
+        // The cells at the top and at the bottom of the range.
+        public ElementFrameGeometry Geometry {
+            get {
+                bool ordered = _Start.Row < _End.Row || (_Start.Row == _End.Row && _Start.Column <= _End.Column);
+                return ordered ? new ElementFrameGeometry(Cell(_Start), Cell(_End)) : new ElementFrameGeometry(Cell(_End), Cell(_Start));
+            }
+        }
     }
 
     public abstract class TextViewAdornment {

@@ -79,14 +79,30 @@ namespace DevExpress.DXCore.Controls.XtraEditors {
         void ISupportInitialize.EndInit() { }
     }
 
-    public class TrackBarControl : TrackBar {
+    // Its EditValue waits for the end of the designer's initialization, when the range stands.
+    public class TrackBarControl : TrackBar, ISupportInitialize {
+        private object _PendingValue;
+        private bool _Initializing;
         public TrackBarControl() {
             Properties = new TrackBarProperties(this);
         }
         public TrackBarProperties Properties { get; private set; }
         public object EditValue {
             get { return Value; }
-            set { Value = Convert.ToInt32(value); }
+            set {
+                if(_Initializing)
+                    _PendingValue = value;
+                else
+                    Value = Convert.ToInt32(value);
+            }
+        }
+        void ISupportInitialize.BeginInit() {
+            _Initializing = true;
+        }
+        void ISupportInitialize.EndInit() {
+            _Initializing = false;
+            if(_PendingValue != null)
+                EditValue = _PendingValue;
         }
     }
     public class TrackBarProperties : ISupportInitialize {

@@ -59,7 +59,7 @@ namespace DevExpress.CodeRush.Core {
                 plugIn.OnTextChanged(ea);
             return ea;
         }
-        private SourcePoint Clip(SourcePoint point) {
+        internal SourcePoint Clip(SourcePoint point) {
             int line = Math.Max(1, Math.Min(point.Line, _Lines.Count));
             return new SourcePoint(line, Math.Max(1, point.Offset));
         }
@@ -100,12 +100,12 @@ namespace DevExpress.CodeRush.Core {
         }
         // Sets the selection, from its anchor to the caret, and scrolls the caret into sight.
         public void Select(SourcePoint anchor, SourcePoint caret) {
-            _Anchor = anchor;
-            _Caret = caret;
-            if(caret.Line < TopLine)
-                TopLine = caret.Line;
-            else if(caret.Line >= TopLine + VisibleLines)
-                TopLine = caret.Line - VisibleLines + 1;
+            _Anchor = TextDocument.Clip(anchor);
+            _Caret = TextDocument.Clip(caret);
+            if(_Caret.Line < TopLine)
+                TopLine = _Caret.Line;
+            else if(_Caret.Line >= TopLine + VisibleLines)
+                TopLine = _Caret.Line - VisibleLines + 1;
         }
         // Asks each adornment of the document to render on a surface that prints every shape.
         public void Render() {
