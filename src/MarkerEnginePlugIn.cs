@@ -486,7 +486,6 @@ namespace ElneTra
             if (refreshViews)
             {
                 document.RefreshViews();
-                return;
             }
             if (activateTimer)
             {

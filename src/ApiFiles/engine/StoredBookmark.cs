@@ -31,7 +31,7 @@ namespace ElneTra {
         public Bookmark ToBookMark() {
             foreach(TextDocument elem in CodeRush.Documents.AllTextDocuments) {
                 if(elem.Name == FileName || elem.FullName == FileName) {
-                    Bookmark bookmark = new Bookmark(Index, elem, Selection.Start);
+                    Bookmark bookmark = new Bookmark(Index, elem, Selection.Start, Selection.End);
                     bookmark.Invalidate();
                     return bookmark;
                 }
@@ -63,8 +63,9 @@ namespace ElneTra {
                 Add(new StoredBookmark(bookmark));
         }
         public void SaveToFile(string file) {
-            if(String.IsNullOrEmpty(file) || Count == 0) return;
+            if(String.IsNullOrEmpty(file)) return;
             if(File.Exists(file)) File.Delete(file);
+            if(Count == 0) return;
             try {
                 using(FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write)) {
                     BinaryFormatter bf = new BinaryFormatter();
