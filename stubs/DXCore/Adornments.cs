@@ -58,10 +58,8 @@ namespace DevExpress.DXCore.Adornments {
     public abstract class TextViewAdornment {
         private readonly Dictionary<string, ColorProperty> _Properties = new Dictionary<string, ColorProperty>();
         protected TextViewAdornment(string feature, IElementFrame binding) {
-            Feature = feature;
             Binding = binding;
         }
-        public string Feature { get; private set; }
         public IElementFrame Binding { get; private set; }
         public object RegisterProperty(string name, ColorProperty property) {
             _Properties[name] = property;
