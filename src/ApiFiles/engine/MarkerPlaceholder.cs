@@ -6,6 +6,8 @@ namespace ElneTra {
     class MarkerPlaceholder {
         public readonly int MarkerIndex;
         public readonly TextDocument TextDocument;
+        public readonly int Line;
+        public readonly int Offset;
         public readonly int LifeSpan;
         public readonly MarkerStyle MarkerStyle;
         public readonly bool Hidden;
@@ -14,6 +16,8 @@ namespace ElneTra {
         public MarkerPlaceholder(int markerIndex, TextDocument textDocument, int line, int offset, int lifeSpan, MarkerStyle markerStyle, bool hidden, TextViewPosition viewPosition) {
             MarkerIndex = markerIndex;
             TextDocument = textDocument;
+            Line = line;
+            Offset = offset;
             LifeSpan = lifeSpan;
             MarkerStyle = markerStyle;
             Hidden = hidden;
