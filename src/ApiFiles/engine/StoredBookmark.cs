@@ -17,9 +17,9 @@ namespace ElneTra {
         public StoredBookmark() {
         }
         public StoredBookmark(Bookmark bookmark) {
-            AssingFromBookmark(bookmark);
+            AssignFromBookmark(bookmark);
         }
-        public void AssingFromBookmark(Bookmark bookmark) {
+        public void AssignFromBookmark(Bookmark bookmark) {
             Index = bookmark.IndexName;
             FileName = bookmark.FileName;
             if(!bookmark.HasSelection) {
