@@ -160,10 +160,10 @@ namespace ElneTra {
 		protected Color Color { get { return _Color; } }
 
 		public Color FillColor {
-			get { return (Color)GetValue("FillColor"); }
+			get { return (Color)GetValue(CRMarkerAdornment.FillColorPropertyName); }
 			set {
-				SetValue("FillColor", value);
-				SetValue("PenColor", CRMarkerAdornment.GetPenColor(value));
+				SetValue(CRMarkerAdornment.FillColorPropertyName, value);
+				SetValue(CRMarkerAdornment.PenColorPropertyName, CRMarkerAdornment.GetPenColor(value));
 			}
 		}
 	}
@@ -179,8 +179,8 @@ namespace ElneTra {
 			return new CRBookmarkAdornment(feature, binding, Color, _IndexName, _TextColor, _HasSelection, _SelectionCursorInStart);
 		}
 		public Color TextColor {
-			get { return (Color)GetValue("TextColor"); }
-			set { SetValue("TextColor", value); }
+			get { return (Color)GetValue(CRBookmarkAdornment.TextColorPropertyName); }
+			set { SetValue(CRBookmarkAdornment.TextColorPropertyName, value); }
 		}
 	}
 	public class DocumentSelectionMarker : TextDocumentAdornment {
