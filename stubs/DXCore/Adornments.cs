@@ -168,14 +168,6 @@ namespace DevExpress.DXCore.Platform.Drawing {
             return _Value.IsNamedColor ? _Value.Name : string.Format("#{0:X8}", _Value.ToArgb());
         }
     }
-    public struct Coordinate {
-        private readonly double _Value;
-        private Coordinate(double value) {
-            _Value = value;
-        }
-        public static implicit operator Coordinate(double value) { return new Coordinate(value); }
-        public static implicit operator double(Coordinate value) { return value._Value; }
-    }
     public struct Point {
         public Point(double x, double y) : this() {
             X = x;

@@ -42,8 +42,7 @@ namespace ElneTra {
 		protected Point[] GetTrianglePoints(IDrawingSurface context, out ElementFrameGeometry geometry) {
 			geometry = CalculateGeometry();
 			geometry = geometry.ToLocation();
-			Coordinate x = 0;
-			Point point = new Point(x, geometry.StartPoint.Y);
+			Point point = new Point(0, geometry.StartPoint.Y);
 			if(_HasSelection) {
 				if(_SelectionCursorInStart)
 					point = new Point(geometry.StartRect.Left, geometry.StartRect.Bottom);
