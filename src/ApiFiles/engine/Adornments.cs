@@ -149,9 +149,8 @@ namespace ElneTra {
 			  _Color = color;
 			  _HasSelection = start.Row != end.Row || start.Column != end.Column;
 			if(_HasSelection)
-				_SelectionCursorInStart = start.Row < end.Row || (start.Row == end.Row ?
-					start.Column < end.Column :
-					false);
+				_SelectionCursorInStart = start.Row < end.Row || (start.Row == end.Row &&
+					start.Column < end.Column);
 		}
 		protected override TextViewAdornment NewAdornment(string feature, IElementFrame binding) {
 			return new CRMarkerAdornment(feature, binding, _Color, _HasSelection, _SelectionCursorInStart);
